@@ -55,6 +55,7 @@ namespace GridExport.Example
 
             Directory.CreateDirectory(args[1]);
             new ExportToCSV(grid).RunExport(Path.Combine(args[1], "grid.csv"));
+            new ExportToExcelML(grid).RunExport(Path.Combine(args[1], "grid.xls"));
             Console.WriteLine("Exported {0} rows to {1}", grid.Rows.Count, args[1]);
             return 0;
         }

@@ -7,7 +7,6 @@ using System.IO;
 using System.Globalization;
 using Telerik.WinControls.Data;
 using Telerik.WinControls.UI;
-using Telerik.WinControls.Data.Expressions;
 using System.Drawing;
 using Telerik.WinControls.Export;
 using Telerik.WinControls.Analytics;

@@ -43,6 +43,7 @@ namespace GridExport.Example
                     else if (DateTime.TryParse(texts[j], CultureInfo.CurrentCulture, DateTimeStyles.None, out date))
                     {
                         values[j] = date;
+                        grid.Columns[j].ExcelExportType = DisplayFormatType.Date;
                     }
                     else
                     {
@@ -56,6 +57,7 @@ namespace GridExport.Example
             Directory.CreateDirectory(args[1]);
             new ExportToCSV(grid).RunExport(Path.Combine(args[1], "grid.csv"));
             new ExportToExcelML(grid).RunExport(Path.Combine(args[1], "grid.xls"));
+            new ExportToHTML(grid).RunExport(Path.Combine(args[1], "grid.htm"));
             Console.WriteLine("Exported {0} rows to {1}", grid.Rows.Count, args[1]);
             return 0;
         }

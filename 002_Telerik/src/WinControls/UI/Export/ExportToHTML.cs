@@ -379,7 +379,7 @@ namespace Telerik.WinControls.UI.Export
 
             if (radGridView.EnablePaging)
             {
-                if (this.pagingExportOption == PagingExportOption.ExportOnlyCurrentPage)
+                if (this.pagingExportOption == PagingExportOption.ExportAllPages)
                 {
                     this.radGridView.EnablePaging = false;
                 }
@@ -435,7 +435,7 @@ namespace Telerik.WinControls.UI.Export
 
                 if (enablePaging)
                 {
-                    if (this.pagingExportOption == PagingExportOption.ExportOnlyCurrentPage)
+                    if (this.pagingExportOption == PagingExportOption.ExportAllPages)
                     {
                         this.radGridView.EnablePaging = true;
                     }

@@ -58,6 +58,7 @@ namespace GridExport.Example
             new ExportToCSV(grid).RunExport(Path.Combine(args[1], "grid.csv"));
             new ExportToExcelML(grid).RunExport(Path.Combine(args[1], "grid.xls"));
             new ExportToHTML(grid).RunExport(Path.Combine(args[1], "grid.htm"));
+            new ExportToPDF(grid).RunExport(Path.Combine(args[1], "grid.pdf"));
             Console.WriteLine("Exported {0} rows to {1}", grid.Rows.Count, args[1]);
             return 0;
         }

@@ -187,14 +187,11 @@ namespace Telerik.WinControls.UI
         {
             this.Column = column;
             this.Key = key;
-            this.ChildGroups = new List<GridViewGroupRowInfo>();
         }
 
         public GridViewColumn Column { get; private set; }
 
         public object Key { get; private set; }
-
-        public List<GridViewGroupRowInfo> ChildGroups { get; private set; }
 
         public string HeaderText
         {

@@ -257,7 +257,7 @@ namespace Telerik.WinControls.UI
                 groupRow.Parent = parent;
                 groups.Add(groupRow);
                 rows.Add(groupRow);
-                this.AddDataRows(rows, groupRow.ChildGroups, group.ToList(), level + 1, groupRow);
+                this.AddDataRows(rows, new List<GridViewGroupRowInfo>(), group.ToList(), level + 1, groupRow);
             }
         }
     }

@@ -13,7 +13,6 @@ namespace Telerik.WinControls
     public enum ValueSource
     {
         DefaultValue,
-        Inherited,
         Local
     }
 
@@ -103,12 +102,7 @@ namespace Telerik.WinControls
         /// </summary>
         public ValueSource GetValueSource(RadProperty property)
         {
-            if (this.values.ContainsKey(property.Name))
-            {
-                return ValueSource.Local;
-            }
-
-            return IsInherited(property.Name) && this.Parent != null ? ValueSource.Inherited : ValueSource.DefaultValue;
+            return this.values.ContainsKey(property.Name) ? ValueSource.Local : ValueSource.DefaultValue;
         }
 
         public void SuspendLayout()

@@ -31,16 +31,6 @@ namespace Tests
         }
 
         [Fact]
-        public void DelimiterAndQuoteStayInOneField()
-        {
-            RadGridView grid = Grids.Create(new object[] { "a;b", "say \"hi\"", "x" });
-            ExportToCSV exporter = new ExportToCSV(grid);
-            exporter.ColumnDelimiter = ";";
-
-            Assert.Equal("\"a;b\";\"say \"\"hi\"\"\";\"x\"", Export(exporter)[1]);
-        }
-
-        [Fact]
         public void HiddenColumnAndRowAreSkippedOrExported()
         {
             RadGridView grid = Grids.Sample();

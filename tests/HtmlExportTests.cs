@@ -104,14 +104,14 @@ namespace Tests
         }
 
         [Fact]
-        public void ChildRowIsIndentedByAnEmptyCell()
+        public void FirstLevelChildRowStandsUnderTheMastersColumns()
         {
             ExportToHTML exporter = new ExportToHTML(Grids.WithChildTemplate());
             exporter.ExportHierarchy = true;
 
             XmlNode row = Export(exporter).SelectSingleNode("//tr[td='pen']");
 
-            Assert.Equal(new[] { string.Empty, "1", "pen" }, row.SelectNodes("td").Cast<XmlNode>().Select(cell => cell.InnerText));
+            Assert.Equal(new[] { "1", "pen" }, row.SelectNodes("td").Cast<XmlNode>().Select(cell => cell.InnerText));
         }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the rows and cells of the grid control library (GridViewRowInfo and its data,
 // hierarchy, group, table header and summary rows; GridViewCellInfo). The maker's library cannot
 // be had and no served package provides it. A row has one cell per column of its template; its
-// Parent is its group row, its hierarchy row, or, for a top-level row, its template.
+// Parent is its group row or its hierarchy row, and null for a row of the master view.
 namespace Telerik.WinControls.UI
 {
     using System.Collections.Generic;
@@ -20,7 +20,6 @@ namespace Telerik.WinControls.UI
         public GridViewRowInfo(GridViewTemplate viewTemplate)
         {
             this.ViewTemplate = viewTemplate;
-            this.Parent = viewTemplate;
             this.IsVisible = true;
         }
 

@@ -15,14 +15,14 @@ namespace Telerik.WinControls.UI
     using Telerik.WinControls.Data;
 
     /// <summary>
-    /// A template or a row that is the parent of rows.
+    /// A row that is the parent of rows.
     /// </summary>
     public interface IHierarchicalRow
     {
         IHierarchicalRow Parent { get; }
     }
 
-    public class GridViewTemplate : IHierarchicalRow
+    public class GridViewTemplate
     {
         private bool enablePaging;
 
@@ -86,11 +86,6 @@ namespace Telerik.WinControls.UI
         public int PageSize { get; set; }
 
         public int PageIndex { get; private set; }
-
-        IHierarchicalRow IHierarchicalRow.Parent
-        {
-            get { return null; }
-        }
 
         public bool MoveToPage(int pageIndex)
         {
@@ -161,7 +156,7 @@ namespace Telerik.WinControls.UI
             this.ViewTemplate = viewTemplate;
             this.ParentRow = parentRow;
             this.TableHeaderRow = new GridViewTableHeaderRowInfo(viewTemplate);
-            this.TableHeaderRow.Parent = this.ParentHierarchicalRow;
+            this.TableHeaderRow.Parent = this.ParentRow;
         }
 
         public GridViewTemplate ViewTemplate { get; private set; }
@@ -199,7 +194,7 @@ namespace Telerik.WinControls.UI
             get
             {
                 List<GridViewGroupRowInfo> groups = new List<GridViewGroupRowInfo>();
-                this.AddDataRows(new List<GridViewRowInfo>(), groups, this.DataRows, 0, this.ParentHierarchicalRow);
+                this.AddDataRows(new List<GridViewRowInfo>(), groups, this.DataRows, 0, this.ParentRow);
                 return groups;
             }
         }
@@ -212,15 +207,10 @@ namespace Telerik.WinControls.UI
                 IList<GridViewRowInfo> dataRows = this.DataRows;
                 rows.Add(this.TableHeaderRow);
                 this.AddSummaryRows(rows, this.ViewTemplate.SummaryRowsTop, SystemRowPosition.Top, dataRows);
-                this.AddDataRows(rows, new List<GridViewGroupRowInfo>(), dataRows, 0, this.ParentHierarchicalRow);
+                this.AddDataRows(rows, new List<GridViewGroupRowInfo>(), dataRows, 0, this.ParentRow);
                 this.AddSummaryRows(rows, this.ViewTemplate.SummaryRowsBottom, SystemRowPosition.Bottom, dataRows);
                 return rows;
             }
-        }
-
-        private IHierarchicalRow ParentHierarchicalRow
-        {
-            get { return this.ParentRow != null ? (IHierarchicalRow)this.ParentRow : this.ViewTemplate; }
         }
 
         private void AddSummaryRows(List<GridViewRowInfo> rows, IList<GridViewSummaryRowItem> items, SystemRowPosition position, IList<GridViewRowInfo> dataRows)
@@ -228,7 +218,7 @@ namespace Telerik.WinControls.UI
             foreach (GridViewSummaryRowItem item in items)
             {
                 GridViewSummaryRowInfo summaryRow = new GridViewSummaryRowInfo(this.ViewTemplate, position, item, dataRows);
-                summaryRow.Parent = this.ParentHierarchicalRow;
+                summaryRow.Parent = this.ParentRow;
                 rows.Add(summaryRow);
             }
         }

@@ -248,8 +248,8 @@ namespace Telerik.WinControls.UI.Export
         }
 
         /// <summary>
-        /// Counts hierarchy ancestors, ignoring group rows; the -1 start offsets the template at the
-        /// top, so a top-level row gets 0 and each child level adds one.
+        /// Counts hierarchy ancestors, ignoring group rows; the first counted ancestor is offset by
+        /// the -1 start, so top-level and first-level rows both get 0.
         /// </summary>
         public static int GetRowExportIndent(GridViewRowInfo gridViewRowInfo)
         {

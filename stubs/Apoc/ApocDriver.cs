@@ -1,9 +1,11 @@
 // Stand-in for the XSL-FO formatter (ApocDriver and its PDF renderer options), a renderer that
 // cannot be had, and no served package renders XSL-FO. It reads the FO and writes a real PDF:
-// the page size and margins of the page master, each block as a line, each table row's cell
-// texts set in the widths of the table's columns with the cell's font size, on as many pages as
-// the rows need, in the standard Helvetica font (no font files), and an Info dictionary from the
-// options.
+// the page size and margins of the page master, each block across the page's width, each table
+// row's cell texts in the widths of the table's columns (a cell past them in the last column's
+// width) with the cell's font size, on as many pages as the rows need, in the standard Helvetica
+// font (no font files) and its Windows-1252 encoding, and an Info dictionary from the options.
+// Texts are broken into lines that fit, measured with Helvetica's character widths: at spaces,
+// and inside a word wider than its cell; a row is as tall as its cell with the most lines.
 namespace Telerik.Apoc.Render.Pdf
 {
     using System.Collections.Generic;
@@ -59,6 +61,30 @@ namespace Telerik.Apoc
     {
         private const string FoNamespace = "http://www.w3.org/1999/XSL/Format";
 
+        /// <summary>
+        /// Helvetica's widths, in thousandths of the font size, of the Windows-1252 characters
+        /// from the space on; 0 where the encoding has none.
+        /// </summary>
+        private static readonly int[] HelveticaWidths =
+        {
+            278, 278, 355, 556, 556, 889, 667, 191, 333, 333, 389, 584, 278, 333, 278, 278,
+            556, 556, 556, 556, 556, 556, 556, 556, 556, 556, 278, 278, 584, 584, 584, 556,
+            1015, 667, 667, 722, 722, 667, 611, 778, 722, 278, 500, 667, 556, 833, 722, 778,
+            667, 778, 722, 667, 611, 722, 667, 944, 667, 667, 611, 278, 278, 278, 469, 556,
+            333, 556, 556, 500, 556, 556, 278, 556, 556, 222, 222, 500, 222, 833, 556, 556,
+            556, 556, 333, 500, 278, 556, 500, 722, 500, 500, 500, 334, 260, 334, 584, 0,
+            556, 0, 222, 556, 333, 1000, 556, 556, 333, 1000, 667, 333, 1000, 0, 611, 0,
+            0, 222, 222, 333, 333, 350, 556, 1000, 333, 1000, 500, 333, 944, 0, 500, 667,
+            278, 333, 556, 556, 556, 556, 260, 556, 333, 737, 370, 556, 584, 333, 737, 333,
+            400, 584, 333, 333, 333, 578, 537, 278, 333, 333, 365, 556, 834, 834, 834, 611,
+            667, 667, 667, 667, 667, 667, 1000, 722, 667, 667, 667, 667, 278, 278, 278, 278,
+            722, 722, 778, 778, 778, 778, 778, 584, 778, 722, 722, 722, 722, 667, 667, 611,
+            556, 556, 556, 556, 556, 556, 889, 500, 556, 556, 556, 556, 278, 278, 278, 278,
+            556, 556, 556, 556, 556, 556, 556, 584, 611, 556, 556, 556, 556, 500, 556, 500
+        };
+
+        private static readonly Encoding WinAnsi = Encoding.GetEncoding(1252, EncoderFallback.ReplacementFallback, DecoderFallback.ReplacementFallback);
+
         private readonly List<StringBuilder> pages = new List<StringBuilder>();
         private double top;
         private double bottom;
@@ -100,8 +126,9 @@ namespace Telerik.Apoc
                 if (element.LocalName == "block")
                 {
                     double fontSize = FontSize(element);
-                    this.Advance(fontSize * 1.4);
-                    this.WriteText(element.InnerText, left, right - left, fontSize);
+                    List<string> lines = Lines(element.InnerText, right - left - 4, fontSize);
+                    this.Advance((lines.Count * fontSize * 1.2) + 4);
+                    this.WriteLines(lines, left, right - left, (lines.Count * fontSize * 1.2) + 4, fontSize, fontSize * 1.2);
                     continue;
                 }
 
@@ -115,16 +142,25 @@ namespace Telerik.Apoc
                 foreach (XmlElement row in element.SelectNodes(".//fo:table-row", names))
                 {
                     List<XmlElement> cells = row.SelectNodes("fo:table-cell", names).Cast<XmlElement>().ToList();
-                    this.Advance((cells.Count == 0 ? FontSize(row) : cells.Max(cell => FontSize(cell.FirstChild as XmlElement ?? cell))) * 1.2 + 4);
-                    double x = left;
+                    double pitch = (cells.Count == 0 ? FontSize(row) : cells.Max(cell => FontSize(cell.FirstChild as XmlElement ?? cell))) * 1.2;
+                    List<double> widths = new List<double>();
+                    List<List<string>> texts = new List<List<string>>();
                     int column = 0;
                     foreach (XmlElement cell in cells)
                     {
                         int span = cell.HasAttribute("number-columns-spanned") ? int.Parse(cell.GetAttribute("number-columns-spanned"), CultureInfo.InvariantCulture) : 1;
-                        double cellWidth = columns.Skip(column).Take(span).Sum();
-                        this.WriteText(cell.InnerText, x, cellWidth, FontSize(cell.FirstChild as XmlElement ?? cell));
-                        x += cellWidth;
+                        widths.Add(Enumerable.Range(column, span).Sum(i => columns[Math.Min(i, columns.Count - 1)]));
+                        texts.Add(Lines(cell.InnerText, widths[widths.Count - 1] - 4, FontSize(cell.FirstChild as XmlElement ?? cell)));
                         column += span;
+                    }
+
+                    double rowHeight = (texts.Select(lines => lines.Count).DefaultIfEmpty(1).Max() * pitch) + 4;
+                    this.Advance(rowHeight);
+                    double x = left;
+                    for (int i = 0; i < cells.Count; i++)
+                    {
+                        this.WriteLines(texts[i], x, widths[i], rowHeight, FontSize(cells[i].FirstChild as XmlElement ?? cells[i]), pitch);
+                        x += widths[i];
                     }
                 }
             }
@@ -177,6 +213,48 @@ namespace Telerik.Apoc
             return 10;
         }
 
+        /// <summary>
+        /// The text in the font's encoding, a character per byte, broken into lines no wider than
+        /// the width: at spaces, and inside a word wider than the width.
+        /// </summary>
+        private static List<string> Lines(string text, double width, double fontSize)
+        {
+            List<string> lines = new List<string>();
+            string line = string.Empty;
+            string encoded = new string(WinAnsi.GetBytes(text.Trim()).Select(b => (char)b).ToArray());
+            foreach (string word in encoded.Split(new[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string candidate = line.Length == 0 ? word : line + " " + word;
+                if (line.Length > 0 && TextWidth(candidate, fontSize) > width)
+                {
+                    lines.Add(line);
+                    candidate = word;
+                }
+
+                while (candidate.Length > 1 && TextWidth(candidate, fontSize) > width)
+                {
+                    int fit = 1;
+                    while (TextWidth(candidate.Substring(0, fit + 1), fontSize) <= width)
+                    {
+                        fit++;
+                    }
+
+                    lines.Add(candidate.Substring(0, fit));
+                    candidate = candidate.Substring(fit);
+                }
+
+                line = candidate;
+            }
+
+            lines.Add(line);
+            return lines;
+        }
+
+        private static double TextWidth(string text, double fontSize)
+        {
+            return text.Sum(c => c < 32 ? 0 : HelveticaWidths[c - 32]) * fontSize / 1000;
+        }
+
         private static string Number(double value)
         {
             return value.ToString("0.##", CultureInfo.InvariantCulture);
@@ -215,15 +293,19 @@ namespace Telerik.Apoc
         }
 
         /// <summary>
-        /// Sets the text on the current line, clipped to its width. Characters outside Latin-1
-        /// are written as '?'.
+        /// Sets the lines from the top of a box of the width and height on the current line,
+        /// clipped to it.
         /// </summary>
-        private void WriteText(string text, double x, double width, double fontSize)
+        private void WriteLines(IList<string> lines, double x, double width, double height, double fontSize, double pitch)
         {
-            string latin1 = new string(text.Trim().Select(c => c > 255 ? '?' : c).ToArray());
-            this.pages[this.pages.Count - 1].AppendFormat(
-                "q {0} {1} {2} {3} re W n BT /F1 {4} Tf {5} {6} Td {7} Tj ET Q\n",
-                Number(x), Number(this.y), Number(width), Number(fontSize * 1.2 + 4), Number(fontSize), Number(x + 2), Number(this.y + 2 + (fontSize * 0.25)), PdfString(latin1));
+            StringBuilder page = this.pages[this.pages.Count - 1];
+            page.AppendFormat("q {0} {1} {2} {3} re W n BT /F1 {4} Tf\n", Number(x), Number(this.y), Number(width), Number(height), Number(fontSize));
+            for (int i = 0; i < lines.Count; i++)
+            {
+                page.AppendFormat("1 0 0 1 {0} {1} Tm {2} Tj\n", Number(x + 2), Number(this.y + height - 2 - (i * pitch) - (fontSize * 0.95)), PdfString(lines[i]));
+            }
+
+            page.Append("ET Q\n");
         }
 
         private void WritePdf(Stream outputStream, double width, double height)

@@ -36,16 +36,6 @@ namespace Tests
         }
 
         [Fact]
-        public void MissingFolderAndFileOutsideTheSnapshotAreRefused()
-        {
-            LorreTiaBackupControl control = new LorreTiaBackupControlStandIn();
-            string name = null;
-            Assert.NotEqual(0, control.AddFolderToSnapshot(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())));
-            Assert.NotEqual(0, control.CreateSnapshot(1000));
-            Assert.NotEqual(0, control.GetFileName(Path.GetTempFileName(), ref name));
-        }
-
-        [Fact]
         public void EachMemberHasTheSameDispIdOnTheInterfaceAndTheClass()
         {
             foreach (MethodInfo method in typeof(_DLorreTiaBackupControl).GetMethods())

@@ -34,7 +34,7 @@ namespace AlneNor
         }
 
         /// <summary>
-        /// Remembers an existing folder for the next snapshot.
+        /// Remembers an existing folder, without a trailing separator, for the next snapshot.
         /// </summary>
         public int AddFolderToSnapshot(string folder)
         {
@@ -43,7 +43,7 @@ namespace AlneNor
                 return this.Log(NotFound, "AddFolderToSnapshot", folder);
             }
 
-            this.folders.Add(Path.GetFullPath(folder));
+            this.folders.Add(Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar));
             return this.Log(0, "AddFolderToSnapshot", folder);
         }
 

@@ -127,8 +127,9 @@ namespace Telerik.Apoc
                 {
                     double fontSize = FontSize(element);
                     List<string> lines = Lines(element.InnerText, right - left - 4, fontSize);
-                    this.Advance((lines.Count * fontSize * 1.2) + 4);
-                    this.WriteLines(lines, left, right - left, (lines.Count * fontSize * 1.2) + 4, fontSize, fontSize * 1.2);
+                    double blockHeight = (lines.Count * fontSize * 1.2) + 4;
+                    this.Advance(blockHeight);
+                    this.WriteLines(lines, left, right - left, blockHeight, fontSize, fontSize * 1.2);
                     continue;
                 }
 
@@ -142,7 +143,8 @@ namespace Telerik.Apoc
                 foreach (XmlElement row in element.SelectNodes(".//fo:table-row", names))
                 {
                     List<XmlElement> cells = row.SelectNodes("fo:table-cell", names).Cast<XmlElement>().ToList();
-                    double pitch = (cells.Count == 0 ? FontSize(row) : cells.Max(cell => FontSize(cell.FirstChild as XmlElement ?? cell))) * 1.2;
+                    List<double> fontSizes = cells.Select(cell => FontSize(cell.FirstChild as XmlElement ?? cell)).ToList();
+                    double pitch = fontSizes.DefaultIfEmpty(FontSize(row)).Max() * 1.2;
                     List<double> widths = new List<double>();
                     List<List<string>> texts = new List<List<string>>();
                     int column = 0;
@@ -150,7 +152,7 @@ namespace Telerik.Apoc
                     {
                         int span = cell.HasAttribute("number-columns-spanned") ? int.Parse(cell.GetAttribute("number-columns-spanned"), CultureInfo.InvariantCulture) : 1;
                         widths.Add(Enumerable.Range(column, span).Sum(i => columns[Math.Min(i, columns.Count - 1)]));
-                        texts.Add(Lines(cell.InnerText, widths[widths.Count - 1] - 4, FontSize(cell.FirstChild as XmlElement ?? cell)));
+                        texts.Add(Lines(cell.InnerText, widths[widths.Count - 1] - 4, fontSizes[texts.Count]));
                         column += span;
                     }
 
@@ -159,7 +161,7 @@ namespace Telerik.Apoc
                     double x = left;
                     for (int i = 0; i < cells.Count; i++)
                     {
-                        this.WriteLines(texts[i], x, widths[i], rowHeight, FontSize(cells[i].FirstChild as XmlElement ?? cells[i]), pitch);
+                        this.WriteLines(texts[i], x, widths[i], rowHeight, fontSizes[i], pitch);
                         x += widths[i];
                     }
                 }

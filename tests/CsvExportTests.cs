@@ -123,5 +123,22 @@ namespace Tests
             Assert.Same(grid.Rows[2], grid.CurrentRow);
             Assert.Equal(new[] { grid.Rows[0], grid.Rows[2] }, grid.SelectedRows);
         }
+
+        [Fact]
+        public void CurrentViewWritesTheChildViewThatIsShown()
+        {
+            RadGridView grid = Grids.WithChildTemplate();
+            GridViewHierarchyRowInfo order = (GridViewHierarchyRowInfo)grid.Rows[0];
+            order.ActiveView = order.Views[1];
+            ExportToCSV exporter = new ExportToCSV(grid);
+            exporter.ExportHierarchy = true;
+            exporter.ChildViewExportMode = ChildViewExportMode.CurrentView;
+
+            string[] lines = Export(exporter);
+
+            Assert.Contains(lines, line => line.Contains("rush"));
+            Assert.DoesNotContain(lines, line => line.Contains("pen"));
+            Assert.Same(order.Views[1], order.ActiveView);
+        }
     }
 }

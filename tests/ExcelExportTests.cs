@@ -3,6 +3,7 @@ namespace Tests
     using System;
     using System.IO;
     using System.Linq;
+    using System.Text;
     using System.Xml;
     using Telerik.WinControls.Data;
     using Telerik.WinControls.UI;
@@ -103,6 +104,27 @@ namespace Tests
 
             Assert.Equal("String", data.Attributes["ss:Type"].Value);
             Assert.StartsWith("07/01/1850", data.InnerText);
+        }
+
+        [Fact]
+        public void RowFormattingIsRaisedOncePerRow()
+        {
+            ExportToExcelML exporter = new ExportToExcelML(Grids.Sample());
+            int rows = 0;
+            exporter.ExcelRowFormatting += (sender, e) => rows++;
+
+            Export(exporter);
+
+            Assert.Equal(4, rows);
+        }
+
+        [Fact]
+        public void DeclarationNamesTheChosenEncoding()
+        {
+            ExportToExcelML exporter = new ExportToExcelML(Grids.Create(new object[] { "Café", 1, null }));
+            exporter.Encoding = Encoding.GetEncoding("iso-8859-1");
+
+            Assert.Equal("Café", Texts(Export(exporter).SelectSingleNode("//ss:Row[2]", names))[0]);
         }
     }
 }

@@ -1,5 +1,7 @@
 namespace Tests
 {
+    using System;
+    using System.IO;
     using System.Linq;
     using Telerik.WinControls.Data;
     using Telerik.WinControls.UI;
@@ -29,6 +31,26 @@ namespace Tests
             grid.MasterTemplate.GroupDescriptors.Add(new GroupDescriptor("Customer"));
             Assert.Equal(2, grid.MasterView.Rows.Count(row => row is GridViewGroupRowInfo));
             Assert.Equal(0, Utils.GetRowExportIndent(grid.Rows[1]));
+        }
+
+        [Fact]
+        public void BareFileNameIsWrittenInTheWorkingDirectory()
+        {
+            string folder = Path.GetDirectoryName(Grids.TempFile("grid"));
+            string workingDirectory = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = folder;
+            try
+            {
+                new ExportToExcelML(Grids.Sample()).RunExport("grid");
+                new ExportToHTML(Grids.Sample()).RunExport("grid");
+                new ExportToPDF(Grids.Sample()).RunExport("grid");
+            }
+            finally
+            {
+                Environment.CurrentDirectory = workingDirectory;
+            }
+
+            Assert.Equal(new[] { "grid.htm", "grid.pdf", "grid.xls" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(name => name));
         }
     }
 }

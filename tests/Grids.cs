@@ -32,7 +32,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// A grid of orders, each with a child view of its items.
+        /// A grid of orders, each with a child view of its items and one of its notes.
         /// </summary>
         public static RadGridView WithChildTemplate()
         {
@@ -43,6 +43,12 @@ namespace Tests
             items.ParentColumnName = "Id";
             items.ChildColumnName = "Order";
             grid.MasterTemplate.Templates.Add(items);
+            GridViewTemplate notes = new GridViewTemplate();
+            notes.Columns.Add(new GridViewDataColumn("Order"));
+            notes.Columns.Add(new GridViewDataColumn("Note"));
+            notes.ParentColumnName = "Id";
+            notes.ChildColumnName = "Order";
+            grid.MasterTemplate.Templates.Add(notes);
             grid.Columns.Add(new GridViewDataColumn("Id"));
             grid.Columns.Add(new GridViewDataColumn("Customer"));
             grid.Rows.Add(1, "Ann");
@@ -50,6 +56,7 @@ namespace Tests
             items.Rows.Add(1, "pen");
             items.Rows.Add(2, "ink");
             items.Rows.Add(1, "pad");
+            notes.Rows.Add(1, "rush");
             return grid;
         }
 

@@ -113,5 +113,21 @@ namespace Tests
 
             Assert.Equal(new[] { "1", "pen" }, row.SelectNodes("td").Cast<XmlNode>().Select(cell => cell.InnerText));
         }
+
+        [Fact]
+        public void ExportCurrentWritesTheChildViewThatIsShown()
+        {
+            RadGridView grid = Grids.WithChildTemplate();
+            GridViewHierarchyRowInfo order = (GridViewHierarchyRowInfo)grid.Rows[0];
+            order.ActiveView = order.Views[1];
+            ExportToHTML exporter = new ExportToHTML(grid);
+            exporter.ExportHierarchy = true;
+            exporter.ChildViewExportMode = ChildViewExportMode.ExportCurrent;
+
+            XmlDocument document = Export(exporter);
+
+            Assert.NotNull(document.SelectSingleNode("//tr[td='rush']"));
+            Assert.Null(document.SelectSingleNode("//tr[td='pen']"));
+        }
     }
 }

@@ -38,12 +38,26 @@ namespace Tests
         }
 
         [Fact]
-        public void TitleThatIsNotXhtmlThrows()
+        public void TitleWithAmpersandAndLessThanIsWritten()
         {
             ExportToPDF exporter = new ExportToPDF(Grids.Sample());
-            exporter.PageTitle = "a < b";
+            exporter.PageTitle = "Ann & Bob < Cy";
 
-            Assert.Throws<GridPdfExportException>(() => Export(exporter));
+            Assert.Contains("(Ann & Bob < Cy) Tj", Export(exporter));
+        }
+
+        [Fact]
+        public void ChildViewChosenByTheHandlerIsWritten()
+        {
+            ExportToPDF exporter = new ExportToPDF(Grids.WithChildTemplate());
+            exporter.ExportHierarchy = true;
+            exporter.ChildViewExportMode = ChildViewExportMode.ChooseView;
+            exporter.ChildViewExporting += (sender, e) => e.ActiveViewIndex = 1;
+
+            string pdf = Export(exporter);
+
+            Assert.Contains("(rush) Tj", pdf);
+            Assert.DoesNotContain("(pen) Tj", pdf);
         }
 
         [Fact]

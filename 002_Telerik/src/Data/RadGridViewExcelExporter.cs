@@ -45,59 +45,62 @@ namespace Telerik.Data
 			CultureInfo currentCulture = Thread.CurrentThread.CurrentCulture;
 			Thread.CurrentThread.CurrentCulture = new CultureInfo(1033);
 
-			this.radGridView = gridView;
-
-			if( false == Initialize() )
-			{
-				Thread.CurrentThread.CurrentCulture = currentCulture;
-				MessageBox.Show( "Excel could be initialized so no export will be done.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error );
-				return;
-			}
-
-			if( true == File.Exists( path ) )
-			{
-				workbook = excelApplication.WorkBooks.Open( path );
-				SetWorkingSheet( sheetName );
-				// This runs before the null check, so when no sheet matches, workSheet is null at
-				// this call.
-				ClearAllCells();
-				if( null == workSheet )
-				{
-					object oItem = sheets.GetProperty( "Item", sheets.Count );
-					object obj = this.workbook.Sheets.InvokeMethod("Add", new object[] { Type.Missing, oItem, Type.Missing, Type.Missing });
-					this.workSheet = new WorkSheetWrapper( obj );
-					this.workSheet.SetProperty("Name", sheetName);
-				}
-			}
-			else
-			{
-				workbook = excelApplication.WorkBooks.Add();
-				sheets = workbook.Sheets;
-				// A new workbook comes with at least one default sheet; the first one is renamed
-				// rather than adding another.
-				object oSheet = sheets.GetProperty( "Item", 1 );
-				this.workSheet = new WorkSheetWrapper( oSheet );
-				this.workSheet.SetProperty("Name", sheetName);
-			}
-
-			SetVisuals();
-			CopyData();
-
 			try
 			{
-				// Saving under the same path overwrites the file, so an existing workbook keeps
-				// its other sheets and only the target sheet is replaced.
-				workbook.Close( true, path, System.Type.Missing );
-				Terminate();
-				ProgressEventArgs stepProgress	= new ProgressEventArgs( 100 );
-				OnProgressChange( stepProgress );
-			}
-			catch( System.Runtime.InteropServices.COMException )
-			{
-				MessageBox.Show( "User closed Excel manually, so we don't have to do that" );
-			}
+				this.radGridView = gridView;
 
-			Thread.CurrentThread.CurrentCulture = currentCulture;
+				if( false == Initialize() )
+				{
+					Thread.CurrentThread.CurrentCulture = currentCulture;
+					MessageBox.Show( "Excel could be initialized so no export will be done.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error );
+					return;
+				}
+
+				if( true == File.Exists( path ) )
+				{
+					workbook = excelApplication.WorkBooks.Open( path );
+					SetWorkingSheet( sheetName );
+					if( null == workSheet )
+					{
+						object oItem = sheets.GetProperty( "Item", sheets.Count );
+						object obj = this.workbook.Sheets.InvokeMethod("Add", new object[] { Type.Missing, oItem, Type.Missing, Type.Missing });
+						this.workSheet = new WorkSheetWrapper( obj );
+						this.workSheet.SetProperty("Name", sheetName);
+					}
+					ClearAllCells();
+				}
+				else
+				{
+					workbook = excelApplication.WorkBooks.Add();
+					sheets = workbook.Sheets;
+					// A new workbook comes with at least one default sheet; the first one is renamed
+					// rather than adding another.
+					object oSheet = sheets.GetProperty( "Item", 1 );
+					this.workSheet = new WorkSheetWrapper( oSheet );
+					this.workSheet.SetProperty("Name", sheetName);
+				}
+
+				SetVisuals();
+				CopyData();
+
+				try
+				{
+					// Saving under the same path overwrites the file, so an existing workbook keeps
+					// its other sheets and only the target sheet is replaced.
+					workbook.Close( true, path, System.Type.Missing );
+					Terminate();
+					ProgressEventArgs stepProgress	= new ProgressEventArgs( 100 );
+					OnProgressChange( stepProgress );
+				}
+				catch( System.Runtime.InteropServices.COMException )
+				{
+					MessageBox.Show( "User closed Excel manually, so we don't have to do that" );
+				}
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = currentCulture;
+			}
 		}
 
 		private void SetVisuals()
@@ -279,6 +282,13 @@ namespace Telerik.Data
 					Terminate();
 					ProgressEventArgs stepProgress	= new ProgressEventArgs( 100 );
 					OnProgressChange( stepProgress );
+				}
+				else
+				{
+					// The partly written sheet is dropped unsaved and the error is passed on.
+					workbook.Close( false, System.Type.Missing, System.Type.Missing );
+					Terminate();
+					throw;
 				}
 			}
 		}

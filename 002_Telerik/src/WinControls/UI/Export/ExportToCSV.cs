@@ -249,14 +249,14 @@ namespace Telerik.WinControls.UI.Export
                 // "C:\out\report.txt" with FileExtension "csv" becomes "C:\out\report.csv". A bare
                 // file name resolves against the current directory.
                 fileName = Path.Combine(Path.GetDirectoryName(fileName), Path.GetFileNameWithoutExtension(fileName) + "." + fileExtension);
-                // FileMode.Create truncates an existing file.
-                FileStream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.Write, 1024 * 32, false);
 
                 CSV.TableElement csvTableElement = new CSV.TableElement();
                 CSVTableCreatedEventArgs args = new CSVTableCreatedEventArgs(csvTableElement);
                 // Handlers may add rows, for example through AddCustomCSVRow. Those rows are
                 // written before any grid row.
                 this.OnCSVTableCreated(args);
+                // FileMode.Create truncates an existing file.
+                FileStream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.Write, 1024 * 32, false);
                 using (stream)
                 {
                     // Only rows present at this point are rendered as a table. Grid rows added
@@ -277,14 +277,15 @@ namespace Telerik.WinControls.UI.Export
 
                         GridViewRowInfo rowInfo = traverser.Current;
 
-                        // Picks the child view before the row is handled. CurrentView always takes
-                        // the first view, whatever was active. Other modes leave ActiveView alone.
+                        // Picks the child view before the row is handled. ExportFromFirst always
+                        // takes the first view, whatever was active. CurrentView leaves ActiveView
+                        // alone.
                         if (rowInfo is GridViewHierarchyRowInfo && ((GridViewHierarchyRowInfo)rowInfo).Views.Count > 0)
                         {
                             GridViewHierarchyRowInfo hierarchyRowInfo = (GridViewHierarchyRowInfo)rowInfo;
                             switch (this.ChildViewExportMode)
                             {
-                                case ChildViewExportMode.CurrentView:
+                                case ChildViewExportMode.ExportFromFirst:
                                     hierarchyRowInfo.ActiveView = hierarchyRowInfo.Views[0];
                                     break;
                                 case ChildViewExportMode.ChooseView:
@@ -330,13 +331,13 @@ namespace Telerik.WinControls.UI.Export
                             }
                         }
                     }
-                    // Cleared so that a later direct call on the UI thread does not pump messages.
-                    this.application_doEvents = false;
                     ControlTraceMonitor.TrackAtomicFeature(this.radGridView, "Export", fileName);
                 }
             }
             finally
             {
+                // Cleared so that a later direct call on the UI thread does not pump messages.
+                this.application_doEvents = false;
                 this.RestoreGridState(state);
             }
         }

@@ -327,8 +327,8 @@ namespace Telerik.WinControls.UI.Export
         private void FinishXmlFile(string fileName, WorkBookElement workbook)
         {
             StringBuilder styleString = new StringBuilder();
-            // The declaration states UTF-8 whatever the Encoding property holds.
-            styleString.AppendLine("<?xml version=\"1.0\" encoding=\"UTF-8\"?>");
+            // The declaration names the Encoding property's encoding, which GetBytes writes.
+            styleString.AppendLine("<?xml version=\"1.0\" encoding=\"" + this.encoding.WebName + "\"?>");
             styleString.AppendLine("<?mso-application progid=\"Excel.Sheet\"?>");
             styleString.AppendLine("<Workbook " +
                 "xmlns:ss=\"urn:schemas-microsoft-com:office:spreadsheet\" " +
@@ -643,12 +643,6 @@ namespace Telerik.WinControls.UI.Export
                     }
                 }
 
-                eventArgsRow =
-                    new ExcelRowFormattingEventArgs(gridViewRowInfo,
-                                                    excelRowElement);
-
-                this.OnExcelCellFormatting(eventArgsRow);
-
                 // region 'For' loop
                 for (int i = 0; i < gridViewRowInfo.Cells.Count; i++)
                 {
@@ -926,8 +920,8 @@ namespace Telerik.WinControls.UI.Export
             {
                 // Any extension on the given name is replaced by FileExtension, with a leading dot
                 // tolerated. For example, "out.txt" with "xls" becomes "out.xls".
-                fileName = Path.GetDirectoryName(fileName) + Path.DirectorySeparatorChar +
-                    Path.GetFileNameWithoutExtension(fileName) + "." + this.fileExtension.TrimStart('.');
+                fileName = Path.Combine(Path.GetDirectoryName(fileName),
+                    Path.GetFileNameWithoutExtension(fileName) + "." + this.fileExtension.TrimStart('.'));
 
                 if (this.sheetName == null || this.sheetName == string.Empty)
                 {

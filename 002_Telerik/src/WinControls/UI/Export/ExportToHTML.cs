@@ -388,7 +388,7 @@ namespace Telerik.WinControls.UI.Export
             {
                 // Any extension in fileName is replaced. Example: "C:\out\report.txt" with
                 // extension "htm" becomes "C:\out\report.htm".
-                fileName = Path.GetDirectoryName(fileName) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(fileName) + "." + this.fileExtension;
+                fileName = Path.Combine(Path.GetDirectoryName(fileName), Path.GetFileNameWithoutExtension(fileName) + "." + this.fileExtension);
 
                 HtmlExportElement htmlDoc = new HtmlExportElement(tableCaption);
                 htmlDoc.Table.BorderThickness = this.borderThickness;
@@ -548,8 +548,8 @@ namespace Telerik.WinControls.UI.Export
 
                         switch (this.ChildViewExportMode)
                         {
-                            case ChildViewExportMode.ExportCurrent:
-                                // ExportCurrent always makes the first child view active.
+                            case ChildViewExportMode.ExportFromFirst:
+                                // ExportFromFirst always makes the first child view active.
                                 hierarchyRow.ActiveView = hierarchyRow.Views[0];
                                 break;
                             case ChildViewExportMode.ExportWithCallback:

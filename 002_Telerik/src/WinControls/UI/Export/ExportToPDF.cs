@@ -376,9 +376,8 @@ namespace Telerik.WinControls.UI.Export
             {
                 // The extension is always swapped for the configured one. For example,
                 // "C:\out\report.xlsx" with the default extension becomes "C:\out\report.pdf". A
-                // bare name such as "report" gives an empty directory, so the result is rooted at
-                // the separator.
-                fileName = Path.GetDirectoryName(fileName) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(fileName) + "." + this.fileExtension;
+                // bare name such as "report" stays in the current directory.
+                fileName = Path.Combine(Path.GetDirectoryName(fileName), Path.GetFileNameWithoutExtension(fileName) + "." + this.fileExtension);
 
                 TableElement htmlTableElement = new TableElement();
 
@@ -394,6 +393,7 @@ namespace Telerik.WinControls.UI.Export
                 exportHelper.Scale = this.scale;
                 exportHelper.Font = this.font;
                 exportHelper.Encoding = this.encoding;
+                exportHelper.ChildViewExportMode = this.childViewExportMode;
                 // Images are always left out of PDF output, whatever the visual settings.
                 exportHelper.ExportImages = false; //in order to make images work, it requires additional work around the image generation
 
@@ -523,8 +523,8 @@ namespace Telerik.WinControls.UI.Export
             string dtd = this.GetXhtmlEntitiesDtd();
 
             // The entity DTD has to come before the root element so that HTML entities such as
-            // &nbsp; resolve during LoadXml. Placeholder {2} puts the page title in unescaped, so
-            // a title containing '<' or '&' makes the document fail to parse.
+            // &nbsp; resolve during LoadXml. Placeholder {2} puts the page title in escaped, so a
+            // title may contain '<' or '&'.
             documentXml = string.Format(@"<?xml version=""1.0"" encoding=""utf-8""?>
                 {0}
                     <html xmlns=""http://www.w3.org/1999/xhtml"" 
@@ -533,7 +533,7 @@ namespace Telerik.WinControls.UI.Export
                     <title>{2}</title>
                 </head>
                     <body>{1}</body>
-                </html>", dtd, documentXml, pageTitle);
+                </html>", dtd, documentXml, System.Security.SecurityElement.Escape(pageTitle));
 
             try
             {
@@ -541,10 +541,9 @@ namespace Telerik.WinControls.UI.Export
             }
             catch (XmlException e)
             {
-                string[] lines = Regex.Split(documentXml, Environment.NewLine);
+                string[] lines = Regex.Split(documentXml, "\r\n|\r|\n");
                 // XmlException line numbers are 1-based, hence the minus one. The split is on
-                // Environment.NewLine, so lines joined only by '\n' count as one entry, and the
-                // index can land on the wrong line or run past the end.
+                // every line break that XmlException counts.
                 string lineNumberContent = lines[e.LineNumber - 1];
                 string message = string.Format("Invalid XHTML. RadGrid has to render correct XHTML in order to export to PDF. Parse error: {0} at line: {1}", e.Message, lineNumberContent.Trim());
 

@@ -61,10 +61,9 @@ namespace Telerik.WinControls.UI.Export
     public enum ChildViewExportMode
     {
         /// <summary>Each hierarchy row's active view, as it is.</summary>
-        ExportActiveView = 0,
+        CurrentView = 0,
+        ExportCurrent = 0,
         /// <summary>The first child view.</summary>
-        CurrentView = 1,
-        ExportCurrent = 1,
         ExportFromFirst = 1,
         /// <summary>The view that the ChildViewExporting handler chooses.</summary>
         ChooseView = 2,

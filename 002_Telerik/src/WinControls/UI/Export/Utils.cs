@@ -202,9 +202,9 @@ namespace Telerik.WinControls.UI.Export
                     }
                 }
             }
-            // The cast throws InvalidCastException when the walk stops on an element that is not a
-            // LightVisualElement, such as a root reached without a match.
-            LightVisualElement lightVisualElement = (LightVisualElement)currentElement;
+            // The walk can stop on an element that is not a LightVisualElement, such as a root
+            // reached without a match; the element itself is then used.
+            LightVisualElement lightVisualElement = currentElement as LightVisualElement ?? element;
             // Blends the gradient colours into one colour, since the export can only hold a single
             // fill per cell.
             return TelerikHelper.ColorMixer(lightVisualElement.GradientStyle,

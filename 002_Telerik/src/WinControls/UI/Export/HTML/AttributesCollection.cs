@@ -167,7 +167,7 @@ namespace Telerik.WinControls.UI.Export.HTML
 
         public void CopyTo(string[] array, int index)
         {
-            table.CopyTo(array, index);
+            table.Values.CopyTo(array, index);
         }
 
         public int Count

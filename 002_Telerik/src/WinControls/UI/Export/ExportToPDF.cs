@@ -5,6 +5,7 @@ namespace Telerik.WinControls.UI.Export
     using System.Drawing;
     using System.IO;
     using System.Reflection;
+    using System.Security;
     using System.Text;
     using System.Text.RegularExpressions;
     using System.Windows.Forms;
@@ -533,7 +534,7 @@ namespace Telerik.WinControls.UI.Export
                     <title>{2}</title>
                 </head>
                     <body>{1}</body>
-                </html>", dtd, documentXml, System.Security.SecurityElement.Escape(pageTitle));
+                </html>", dtd, documentXml, SecurityElement.Escape(pageTitle));
 
             try
             {

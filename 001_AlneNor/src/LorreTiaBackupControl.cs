@@ -61,7 +61,7 @@ namespace AlneNor
 			// The ComTypes declaration turns a failed HRESULT into a COMException, so a missing
 			// connection point throws here and leaves m_ConnectionPoint unset.
 			this.m_ConnectionPointContainer.FindConnectionPoint(ref tmpEventSinkGuid, out tmpConnectionPoint);
-			this.m_ConnectionPoint = ((System.Runtime.InteropServices.ComTypes.IConnectionPoint)(tmpConnectionPoint));
+			this.m_ConnectionPoint = tmpConnectionPoint;
 			// Init replaces the list, so calling it again forgets any sink helpers recorded
 			// before.
 			this.m_aEventSinkHelpers = new System.Collections.ArrayList();
@@ -97,7 +97,7 @@ namespace AlneNor
 	///  and explicity casted to a LorreTiaBackupControl, _DLorreTiaBackupControl, and _DLorreTiaBackupControlEvents_Event.
 	/// </summary>
 	[ComImport()]
-	[TypeLibType(((short)(0x0002) | (short)(0x0020)))]
+	[TypeLibType(TypeLibTypeFlags.FCanCreate | TypeLibTypeFlags.FControl)]
 	[Guid("87A3B529-4A61-4ED5-9100-654D83ABE9EB")]
 	[ClassInterface(ClassInterfaceType.None)]
 	[ComSourceInterfaces("AlneNor._DLorreTiaBackupControlEvents\0\0")]
@@ -146,8 +146,8 @@ namespace AlneNor
 	/// dispinterface interface of the LorreTiaBackupControl Coclass.
 	/// </summary>
 	[ComImport()]
-	[TypeLibType(((short)0x1000))]
-	[InterfaceType(((short)(2)))]
+	[TypeLibType(TypeLibTypeFlags.FDispatchable)]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	[Guid("76F12DDA-702D-4857-9A51-EFFA22946337")]
 	public interface _DLorreTiaBackupControl
 	{

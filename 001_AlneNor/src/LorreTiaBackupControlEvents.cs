@@ -7,8 +7,8 @@ namespace AlneNor
 	/// of the LorreTiaBackupControl Coclass. The component declares no events on it.
 	/// </summary>
 	[ComImport()]
-	[TypeLibType(((short)0x1000))]
-	[InterfaceType(((short)(2)))]
+	[TypeLibType(TypeLibTypeFlags.FDispatchable)]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	[Guid("90E60C91-506B-480E-B192-53CC197C55D6")]
 	public interface _DLorreTiaBackupControlEvents
 	{
@@ -20,7 +20,7 @@ namespace AlneNor
 	/// connects them.
 	/// </summary>
 	[ComEventInterface(typeof(_DLorreTiaBackupControlEvents), typeof(_DLorreTiaBackupControlEvents_EventProvider))]
-	[TypeLibType(((short)(0x0010)))]
+	[TypeLibType(TypeLibTypeFlags.FHidden)]
 	[ComVisible(false)]
 	public interface _DLorreTiaBackupControlEvents_Event
 	{

@@ -256,8 +256,7 @@ namespace Telerik.WinControls.UI.Export
                 // written before any grid row.
                 this.OnCSVTableCreated(args);
                 // FileMode.Create truncates an existing file.
-                FileStream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.Write, 1024 * 32, false);
-                using (stream)
+                using (FileStream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.Write, 1024 * 32, false))
                 {
                     // Only rows present at this point are rendered as a table. Grid rows added
                     // later are written one at a time.
@@ -307,7 +306,7 @@ namespace Telerik.WinControls.UI.Export
                         {
                             if (rowInfo is GridViewSummaryRowInfo)
                             {
-                                SystemRowPosition position = ((GridViewSystemRowInfo)(GridViewSummaryRowInfo)rowInfo).RowPosition;
+                                SystemRowPosition position = ((GridViewSummaryRowInfo)rowInfo).RowPosition;
 
                                 // ExportTopSummaries drops bottom summaries and
                                 // ExportBottomSummaries drops top ones. Any other exporting option
@@ -350,7 +349,7 @@ namespace Telerik.WinControls.UI.Export
             // Validation and selection events are suspended so that clearing CurrentRow and
             // traversing rows do not reach user handlers. RestoreGridState must resume this same
             // list.
-            EventDispatcher eventDispatcher = ((GridViewTemplate)this.RadGridViewToExport.MasterTemplate).EventDispatcher;
+            EventDispatcher eventDispatcher = this.RadGridViewToExport.MasterTemplate.EventDispatcher;
             eventDispatcher.SuspendEvent(EventDispatcher.CellValidating);
             eventDispatcher.SuspendEvent(EventDispatcher.CellValidated);
             eventDispatcher.SuspendEvent(EventDispatcher.RowValidating);
@@ -364,7 +363,7 @@ namespace Telerik.WinControls.UI.Export
                 this.RadGridViewToExport.TableElement.HScrollBar.Value,
                 this.RadGridViewToExport.EnablePaging,
                 this.RadGridViewToExport.MasterTemplate.PageIndex,
-                ((GridViewTemplate)this.RadGridViewToExport.MasterTemplate).ShowGroupedColumns);
+                this.RadGridViewToExport.MasterTemplate.ShowGroupedColumns);
 
             // Selection is copied now so it can be re-applied once paging and layout are restored.
             foreach (GridViewRowInfo row in this.RadGridViewToExport.SelectedRows)
@@ -397,7 +396,7 @@ namespace Telerik.WinControls.UI.Export
         /// </summary>
         private void RestoreGridState(GridExportState state)
         {
-            ((GridViewTemplate)this.RadGridViewToExport.MasterTemplate).ShowGroupedColumns = state.ShowGroupedColumns;
+            this.RadGridViewToExport.MasterTemplate.ShowGroupedColumns = state.ShowGroupedColumns;
             // Resumed before the current row, page and scroll positions are restored, so these are
             // applied to a laid-out grid.
             this.RadGridViewToExport.TableElement.ResumeLayout(true, true); 
@@ -431,7 +430,7 @@ namespace Telerik.WinControls.UI.Export
             this.RadGridViewToExport.TableElement.VScrollBar.Value = state.VScrollBarValue;
             this.RadGridViewToExport.TableElement.HScrollBar.Value = state.HScrollBarValue;
 
-            EventDispatcher eventDispatcher = ((GridViewTemplate)this.RadGridViewToExport.MasterTemplate).EventDispatcher;
+            EventDispatcher eventDispatcher = this.RadGridViewToExport.MasterTemplate.EventDispatcher;
             eventDispatcher.ResumeEvent(EventDispatcher.CellValidating);
             eventDispatcher.ResumeEvent(EventDispatcher.CellValidated);
             eventDispatcher.ResumeEvent(EventDispatcher.RowValidating);
@@ -549,8 +548,7 @@ namespace Telerik.WinControls.UI.Export
             StringBuilder sb = new StringBuilder();
             csvElement.Render(sb);
 
-            string s = sb.ToString();
-            Byte[] info = this.GetBytes(s);
+            Byte[] info = this.GetBytes(sb.ToString());
 
             stream.Write(info, 0, info.Length);
         }
@@ -561,8 +559,7 @@ namespace Telerik.WinControls.UI.Export
         /// <param name="s">string, that you want to convert in byte array</param>
         private Byte[] GetBytes(string s)
         {
-            byte[] a = this.encoding.GetBytes(s);
-            return a;
+            return this.encoding.GetBytes(s);
         }
 
         /// <summary>

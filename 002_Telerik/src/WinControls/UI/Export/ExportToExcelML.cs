@@ -488,14 +488,8 @@ namespace Telerik.WinControls.UI.Export
 
         private void ApplyTextAlignment(SingleStyleElement styleElement, ContentAlignment contentAlignment)
         {
-            HorizontalAlignmentType horalign =
-                Utils.ConvertContentAligmentH(contentAlignment);
-
-            VerticalAlignmentType veralign =
-                Utils.ConvertContentAligmentV(contentAlignment);
-
-            styleElement.AlignmentElement.HorizontalAlignment = horalign;
-            styleElement.AlignmentElement.VerticalAlignment = veralign;
+            styleElement.AlignmentElement.HorizontalAlignment = Utils.ConvertContentAligmentH(contentAlignment);
+            styleElement.AlignmentElement.VerticalAlignment = Utils.ConvertContentAligmentV(contentAlignment);
         }
 
         private SingleStyleElement CreateStyleElement(LightVisualElement gridVisualElement)
@@ -859,8 +853,7 @@ namespace Telerik.WinControls.UI.Export
 
         private byte[] GetBytes(string s)
         {
-            byte[] result = this.encoding.GetBytes(s);
-            return result;
+            return this.encoding.GetBytes(s);
         }       
 
         #endregion
@@ -897,8 +890,8 @@ namespace Telerik.WinControls.UI.Export
             eventDispatcher.SuspendEvent(EventDispatcher.SelectionChanged);
 
             GridViewRowInfo currentRow = radGridView.CurrentRow;
-            int scollBarValue = radGridView.TableElement.VScrollBar.Value;
-            int hScollBarValue = radGridView.TableElement.HScrollBar.Value;
+            int vScrollBarValue = radGridView.TableElement.VScrollBar.Value;
+            int hScrollBarValue = radGridView.TableElement.HScrollBar.Value;
             
             bool enablePaging = this.radGridView.EnablePaging;
             int pageIndex = radGridView.MasterTemplate.PageIndex;
@@ -941,8 +934,8 @@ namespace Telerik.WinControls.UI.Export
                     // streamed to the file instead of being kept in the workbook.
                     this.FileWriteElement(fileStream, worksheetElement, TableFooter.Length);
 
-                    this.rowProvider = (RowElementProvider)this.radGridView.TableElement.RowElementProvider;
-                    this.cellProvider = (CellElementProvider)this.radGridView.TableElement.CellElementProvider;
+                    this.rowProvider = this.radGridView.TableElement.RowElementProvider;
+                    this.cellProvider = this.radGridView.TableElement.CellElementProvider;
 
                     ExportGridTraverser gridTraverser = new ExportGridTraverser(radGridView.MasterView);
                     gridTraverser.ProcessHierarchy = exportHierarchy;
@@ -958,7 +951,7 @@ namespace Telerik.WinControls.UI.Export
 
                         #region Adjust Row Template
 
-                        GridViewHierarchyRowInfo parent = (row as GridViewHierarchyRowInfo);
+                        GridViewHierarchyRowInfo parent = row as GridViewHierarchyRowInfo;
                         // Chooses which child view of a hierarchy row is traversed. With
                         // ExportCustom the handler's ActiveViewIndex must be a valid index into
                         // Views.
@@ -966,10 +959,10 @@ namespace Telerik.WinControls.UI.Export
                         {
                             switch(this.ChildViewExportMode)
                             {
-                                case Telerik.WinControls.UI.Export.ChildViewExportMode.ExportFromFirst:
+                                case ChildViewExportMode.ExportFromFirst:
                                     parent.ActiveView = parent.Views[0]; 
                                     break;
-                                case Telerik.WinControls.UI.Export.ChildViewExportMode.ExportCustom:
+                                case ChildViewExportMode.ExportCustom:
                                     ChildViewExportingEventArgs eargs = new ChildViewExportingEventArgs(parent.Views.IndexOf(parent.ActiveView), parent);
                                     this.OnChildViewExporting(eargs);
                                     parent.ActiveView = parent.Views[eargs.ActiveViewIndex];
@@ -989,11 +982,11 @@ namespace Telerik.WinControls.UI.Export
                         {                            
                             if (row is GridViewSummaryRowInfo)
                             {
-                                SystemRowPosition systemRowInfo = ((GridViewSummaryRowInfo)row).RowPosition;
+                                SystemRowPosition position = ((GridViewSummaryRowInfo)row).RowPosition;
                                 if ((this.summariesExportOption == SummariesOption.ExportBottomOnly &&
-                                    systemRowInfo != SystemRowPosition.Bottom) ||
+                                    position != SystemRowPosition.Bottom) ||
                                     (this.summariesExportOption == SummariesOption.ExportTopOnly &&
-                                    systemRowInfo != SystemRowPosition.Top))
+                                    position != SystemRowPosition.Top))
                                 {
                                     continue;
                                 }
@@ -1004,7 +997,7 @@ namespace Telerik.WinControls.UI.Export
                             // are not exported do not count toward the limit.
                             if (rowsExportedPerSheet >= this.sheetMaxRowsNumber)
                             {
-                                byte[] tableFooterBytes = GetBytes("</Table></Worksheet>");
+                                byte[] tableFooterBytes = GetBytes(TableFooter);
                                 fileStream.Write(tableFooterBytes, 0, tableFooterBytes.Length);
                                 worksheetElement = this.AddWorkSheet(excelWorkbook, this.sheetName, ref currentSheet);
                                 this.FileWriteElement(fileStream, worksheetElement, TableFooter.Length);
@@ -1050,8 +1043,8 @@ namespace Telerik.WinControls.UI.Export
                     this.radGridView.MasterTemplate.MoveToPage(pageIndex);
                 }
 
-                this.radGridView.TableElement.VScrollBar.Value = scollBarValue;
-                this.radGridView.TableElement.HScrollBar.Value = hScollBarValue;
+                this.radGridView.TableElement.VScrollBar.Value = vScrollBarValue;
+                this.radGridView.TableElement.HScrollBar.Value = hScrollBarValue;
 
                 eventDispatcher.ResumeEvent(EventDispatcher.CellValidating);
                 eventDispatcher.ResumeEvent(EventDispatcher.CellValidated);
@@ -1132,19 +1125,19 @@ namespace Telerik.WinControls.UI.Export
         /// </summary>
         private int GetVisibleColumnCount()
         {
-            int num = 0;
+            int count = 0;
             foreach (GridViewDataColumn column in this.radGridView.Columns)
             {
                 if (this.hiddenColumnOption != HiddenOption.DoNotExport || column.IsVisible)
                 {
                     if (this.radGridView.ShowGroupedColumns || !column.IsGrouped)
                     {
-                        num++;
+                        count++;
                     }
                 }
             }
 
-            return num; 
+            return count; 
         } 
     }
 }

@@ -281,7 +281,6 @@ namespace Telerik.WinControls.UI.Export
 
         #region Constructor
         public ExportToHTML(RadGridView gridToExport)
-            : base()
         {
             //Initialize export data
             this.radGridView = gridToExport;
@@ -526,10 +525,10 @@ namespace Telerik.WinControls.UI.Export
             this.radGridView.TableElement.SuspendLayout();
             try
             {
-                ExportGridTraverser tr = new ExportGridTraverser(this.radGridView.MasterView);
-                tr.ProcessHierarchy = this.exportHierarchy;
+                ExportGridTraverser traverser = new ExportGridTraverser(this.radGridView.MasterView);
+                traverser.ProcessHierarchy = this.exportHierarchy;
 
-                while (tr.MoveNext())
+                while (traverser.MoveNext())
                 {
 
                     // Set only when RunExport was called off the UI thread; pumping messages here
@@ -540,7 +539,7 @@ namespace Telerik.WinControls.UI.Export
                     }
 
 
-                    GridViewRowInfo gridViewRowInfo = tr.Current as GridViewRowInfo;
+                    GridViewRowInfo gridViewRowInfo = traverser.Current;
 
                     if (gridViewRowInfo is GridViewHierarchyRowInfo && ((GridViewHierarchyRowInfo)gridViewRowInfo).Views.Count > 0)
                     {
@@ -569,16 +568,16 @@ namespace Telerik.WinControls.UI.Export
                         ((gridViewRowInfo is GridViewSummaryRowInfo) &&
                                 this.summariesExportOption != SummariesOption.DoNotExport))
                     {
-                        if ((gridViewRowInfo is GridViewSummaryRowInfo))
+                        if (gridViewRowInfo is GridViewSummaryRowInfo)
                         {
-                            SystemRowPosition row = ((GridViewSummaryRowInfo)gridViewRowInfo).RowPosition;
+                            SystemRowPosition position = ((GridViewSummaryRowInfo)gridViewRowInfo).RowPosition;
 
                             // ExportOnlyBottom drops top summary rows and ExportOnlyTop drops
                             // bottom ones; other options keep both.
                             if (((this.summariesExportOption == SummariesOption.ExportOnlyBottom) &&
-                                (row == SystemRowPosition.Top)) ||
+                                (position == SystemRowPosition.Top)) ||
                                 ((this.summariesExportOption == SummariesOption.ExportOnlyTop) &&
-                                (row == SystemRowPosition.Bottom)))
+                                (position == SystemRowPosition.Bottom)))
                                 continue;
                         }
 
@@ -614,9 +613,9 @@ namespace Telerik.WinControls.UI.Export
         /// Hidden columns count only when HiddenColumnOption exports them, and grouped columns only
         /// when the template shows them.
         /// </summary>
-        private void GetAllColumns(GridViewTemplate template, int startFormColumnIndex, ref List<GridViewColumn> allColumnList)
+        private void GetAllColumns(GridViewTemplate template, int startFromColumnIndex, ref List<GridViewColumn> allColumnList)
         {
-            int htmlColumnIndex = startFormColumnIndex;
+            int htmlColumnIndex = startFromColumnIndex;
             foreach (GridViewDataColumn gridViewDataColumn in template.Columns)
             {
                 // Columns whose Index is below the starting position are skipped, so a child
@@ -1136,10 +1135,10 @@ namespace Telerik.WinControls.UI.Export
                     radElementList.Add(gridCellElement);
                 }
 
-                GridCellElement neigbourElement = SearchForNeighbourElement(radElementList, cellIndex) as GridCellElement;
-                if (neigbourElement != null)
+                GridCellElement neighbourElement = SearchForNeighbourElement(radElementList, cellIndex) as GridCellElement;
+                if (neighbourElement != null)
                 {
-                    this.AddStylesToHtmlElement(neigbourElement, htmlElement);
+                    this.AddStylesToHtmlElement(neighbourElement, htmlElement);
                 }
                 else
                 {
@@ -1150,8 +1149,8 @@ namespace Telerik.WinControls.UI.Export
 
         private StyleValuesCollection CreateStyleValuesCollection(GridViewRowInfo gridRowInfo, int colIndex)
         {
-            RowElementProvider rowEP = (RowElementProvider)this.radGridView.TableElement.RowElementProvider;
-            CellElementProvider cellEP = (CellElementProvider)this.radGridView.TableElement.CellElementProvider;
+            RowElementProvider rowEP = this.radGridView.TableElement.RowElementProvider;
+            CellElementProvider cellEP = this.radGridView.TableElement.CellElementProvider;
 
             this.radGridView.TableElement.SuspendLayout();
             try
@@ -1296,8 +1295,7 @@ namespace Telerik.WinControls.UI.Export
         {
             // Encoding.GetBytes never emits a preamble, so the file gets no byte order mark, and
             // each element is encoded on its own with the current Encoding property.
-            byte[] bytes = Encoding.GetBytes(s);
-            return bytes;
+            return Encoding.GetBytes(s);
         }
     }
 }

@@ -54,7 +54,7 @@ namespace Telerik.WinControls.UI.Export
         /// </summary>
         private float scale = 1.0f;
         private bool fitToPage = true;
-        private TelerikData.GridExport.ExportSettings.PDF pdfExportSettings = null;
+        private ExportSettings.PDF pdfExportSettings = null;
 
         #endregion Fields
 
@@ -82,7 +82,7 @@ namespace Telerik.WinControls.UI.Export
             }
         }
 
-        public TelerikData.GridExport.ExportSettings.PDF PdfExportSettings
+        public ExportSettings.PDF PdfExportSettings
         {
             get
             {
@@ -90,7 +90,7 @@ namespace Telerik.WinControls.UI.Export
                 // enough to make later exports use default page settings.
                 if (this.pdfExportSettings == null)
                 {
-                    this.pdfExportSettings = new TelerikData.GridExport.ExportSettings.PDF();
+                    this.pdfExportSettings = new ExportSettings.PDF();
                 }
                 return this.pdfExportSettings;
             }
@@ -553,18 +553,18 @@ namespace Telerik.WinControls.UI.Export
                 throw new GridPdfExportException(message);
             }
 
-            XslCompiledTransform xslx = new XslCompiledTransform(false);
+            XslCompiledTransform xslt = new XslCompiledTransform(false);
 
             // Get the embedded stylesheet from the assembly
             Assembly currentAssembly = Assembly.GetExecutingAssembly();
             // The stylesheet is an embedded resource, so renaming its namespace or folder breaks
             // the lookup. A missing resource gives a null stream, and Load then fails.
-            using (Stream xslxInStream = currentAssembly.GetManifestResourceStream("TelerikData.GridExport.PDF.XSLTransform.xhtml2fo.xsl"))
+            using (Stream xsltInStream = currentAssembly.GetManifestResourceStream("TelerikData.GridExport.PDF.XSLTransform.xhtml2fo.xsl"))
             {
-                XmlDocument xslxDoc = new XmlDocument();
-                xslxDoc.Load(xslxInStream);
+                XmlDocument xsltDoc = new XmlDocument();
+                xsltDoc.Load(xsltInStream);
 
-                xslx.Load(xslxDoc);
+                xslt.Load(xsltDoc);
             }
 
 
@@ -576,7 +576,7 @@ namespace Telerik.WinControls.UI.Export
 
                 // The parameters are the ones set below. A page setting that was not passed leaves
                 // the stylesheet's own default in place.
-                xslx.Transform(doc, xsltArgs, fosw);
+                xslt.Transform(doc, xsltArgs, fosw);
 
                 // Note: because of bugs in XslCompiledTransform we
                 // need to replace it this way instead of using <xsl:value-of/>

@@ -253,20 +253,20 @@ namespace Telerik.WinControls.UI.Export
         /// </summary>
         public static int GetRowExportIndent(GridViewRowInfo gridViewRowInfo)
         {
-            int rowIdent = -1;
+            int rowIndent = -1;
             IHierarchicalRow parentRow = gridViewRowInfo.Parent;
             while (parentRow != null)
             {
                 // Exact type check: subclasses of GridViewGroupRowInfo are still counted.
                 if (parentRow.GetType() != typeof(GridViewGroupRowInfo))
                 {
-                    rowIdent++;
+                    rowIndent++;
                 }
                 parentRow = parentRow.Parent;
             }
-            if (rowIdent >= 0)
+            if (rowIndent >= 0)
             {
-                return rowIdent;
+                return rowIndent;
             }
 
             return 0;
@@ -386,7 +386,7 @@ namespace Telerik.WinControls.UI.Export
                 {
                     radGridView.BindingContext = new System.Windows.Forms.BindingContext();
                 }
-                System.Windows.Forms.Form form = ((System.Windows.Forms.Control)radGridView).FindForm();
+                System.Windows.Forms.Form form = radGridView.FindForm();
                 if (form != null)
                 {
                     // Invoke runs the layout on the form's UI thread; without a form,
@@ -405,7 +405,7 @@ namespace Telerik.WinControls.UI.Export
                         {
                             // Selected and current rows carry state colours, and locally styled
                             // rows are not representative, so they are skipped.
-                            if (!((Telerik.WinControls.UI.GridRowElement)rowElement).IsSelected && !((Telerik.WinControls.UI.GridRowElement)rowElement).IsCurrent && CheckSourceOfVisualSettings(visualRow))
+                            if (!rowElement.IsSelected && !rowElement.IsCurrent && CheckSourceOfVisualSettings(visualRow))
                             {
                                 row = visualRow as Telerik.WinControls.UI.GridDataRowElement;
                                 if (row != null)

@@ -10,7 +10,7 @@ namespace Telerik.Apoc.DataTypes
 
         public Number(int n)
         {
-            value = (decimal)n;
+            value = n;
         }
 
         public Number(decimal n)

@@ -30,8 +30,7 @@ namespace Telerik.Apoc.DataTypes
                 }
                 else
                 {
-                    ToBeImplementedProperty p = new ToBeImplementedProperty(PropName);
-                    return p;
+                    return new ToBeImplementedProperty(PropName);
                 }
             }
         }
